@@ -110,6 +110,63 @@ namespace MoireMaker
         private EnableRenderButton enableRenderButtonDelegate;
         private aboutWindow aboutW;
 
+        [STAThread]
+        static void Main()
+        {
+            Application.Run(new mainWindow());
+        }
+
+        public unsafe mainWindow()
+        {
+            InitializeComponent();
+
+            mainImage = Module1.cvCreateImage(new CvSize(640, 480), 8, 4);
+            firstImage = Module1.cvCreateImage(new CvSize(640, 480), 8, 4);
+            secondImage = Module1.cvCreateImage(new CvSize(640, 480), 8, 4);
+            previewImage = Module1.cvCreateImage(new CvSize(160, 120), 8, 4);
+            firstpImage = Module1.cvCreateImage(new CvSize(160, 120), 8, 4);
+            secondpImage = Module1.cvCreateImage(new CvSize(160, 120), 8, 4);
+
+            // The fourth channel is 255 too, since the 32-bit Bitmap over the image data is blended
+            // with it under Mono.
+            whitePixel = (CvScalar*)System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(CvScalar));
+            actualPixel = (CvScalar*)System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(CvScalar));
+            for (int channel = 0; channel < 4; channel++)
+                whitePixel->val[channel] = 255;
+            Module1.cvSet(mainImage, *whitePixel, null);
+            Module1.cvSet(firstImage, *whitePixel, null);
+            Module1.cvSet(secondImage, *whitePixel, null);
+            Module1.cvSet(previewImage, *whitePixel, null);
+            Module1.cvSet(firstpImage, *whitePixel, null);
+            Module1.cvSet(secondpImage, *whitePixel, null);
+
+            setProgressDelegate = new SetProgress(setProgress);
+            function1Delegate = new Function1(getFunction1);
+            function2Delegate = new Function2(getFunction2);
+            getAditive1Delegate = new GetAditive1(getAditive1);
+            getAditive2Delegate = new GetAditive2(getAditive2);
+            getMultiplicative1Delegate = new GetMultiplicative1(getMultiplicative1);
+            getMultiplicative2Delegate = new GetMultiplicative2(getMultiplicative2);
+            getFunctionCBDelegate = new GetFunctionCB(getFunctionCB);
+            getFunctionTBDelegate = new GetFunctionTB(getFunctionTB);
+            getColorMapDelegate = new GetColorMap(getColorMap);
+            enableRenderButtonDelegate = new EnableRenderButton(enableRenderButton);
+            aboutW = new aboutWindow();
+
+            zoomTB.SelectedItem = "100 %";
+            colorPaleteCombo.SelectedIndex = 0;
+            functionCombo.SelectedIndex = 0;
+            function2Combo.SelectedIndex = 0;
+            stopBtn.Enabled = false;
+            functionCB_CheckedChanged(this, EventArgs.Empty);
+            // The ValueChanged handlers run only on a change, so the corners are read once here.
+            xMinTB_ValueChanged(this, EventArgs.Empty);
+            xMaxTB_ValueChanged(this, EventArgs.Empty);
+            yMinTB_ValueChanged(this, EventArgs.Empty);
+            yMaxTB_ValueChanged(this, EventArgs.Empty);
+            onResize(this, EventArgs.Empty);
+        }
+
         private void InitializeComponent()
         {
             this.menuPanel = new MenuStrip();
@@ -754,17 +811,100 @@ namespace MoireMaker
         private unsafe Bitmap IplToBitmap(_IplImage* ipl)
         {
             // The Bitmap uses imageData without copying, so it is only valid while the IplImage is
-            // alive. The 24-bit format with widthStep as the stride matches three 8-bit channels
-            // per pixel.
+            // alive. The 32-bit format with widthStep as the stride matches four 8-bit channels
+            // per pixel; the fourth is kept at 255, since libgdiplus blends with it.
             IntPtr p = (System.IntPtr)ipl->imageData;
 
             return new Bitmap((int)ipl->width, (int)ipl->height, (int)ipl->widthStep,
-                System.Drawing.Imaging.PixelFormat.Format24bppRgb, p);
+                System.Drawing.Imaging.PixelFormat.Format32bppRgb, p);
         }
 
         private void exitMBtn_Click(object sender, EventArgs e)
         {
             Close();
+        }
+
+        private void saveParamsToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (saveFileDialog.ShowDialog() == DialogResult.OK)
+                saveParams(saveFileDialog.FileName);
+        }
+
+        /// <summary>
+        /// Writes one value per line, in the panel's tab order, numbers in the invariant culture.
+        /// </summary>
+        private void saveParams(string fileName)
+        {
+            System.Globalization.CultureInfo invariant = System.Globalization.CultureInfo.InvariantCulture;
+            File.WriteAllLines(fileName, new string[] {
+                yMinTB.Value.ToString(invariant),
+                xMinTB.Value.ToString(invariant),
+                yMaxTB.Value.ToString(invariant),
+                xMaxTB.Value.ToString(invariant),
+                colorPaleteCombo.SelectedIndex.ToString(invariant),
+                functionCombo.SelectedIndex.ToString(invariant),
+                aditiveCoef.Value.ToString(invariant),
+                multiplicativeCoef.Value.ToString(invariant),
+                functionCB.Checked.ToString(invariant),
+                functionTB.Value.ToString(invariant),
+                function2Combo.SelectedIndex.ToString(invariant),
+                aditive2.Value.ToString(invariant),
+                multiplicative2.Value.ToString(invariant)});
+        }
+
+        private void loadParamsToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (openFileDialog.ShowDialog() == DialogResult.OK)
+                loadParams(openFileDialog.FileName);
+        }
+
+        /// <summary>
+        /// Reads a file written by saveParams into the controls, whose own handlers then update
+        /// the corners and the second-function controls.
+        /// </summary>
+        private void loadParams(string fileName)
+        {
+            System.Globalization.CultureInfo invariant = System.Globalization.CultureInfo.InvariantCulture;
+            try
+            {
+                string[] lines = File.ReadAllLines(fileName);
+                yMinTB.Value = Decimal.Parse(lines[0], invariant);
+                xMinTB.Value = Decimal.Parse(lines[1], invariant);
+                yMaxTB.Value = Decimal.Parse(lines[2], invariant);
+                xMaxTB.Value = Decimal.Parse(lines[3], invariant);
+                colorPaleteCombo.SelectedIndex = int.Parse(lines[4], invariant);
+                functionCombo.SelectedIndex = int.Parse(lines[5], invariant);
+                aditiveCoef.Value = Decimal.Parse(lines[6], invariant);
+                multiplicativeCoef.Value = Decimal.Parse(lines[7], invariant);
+                functionCB.Checked = bool.Parse(lines[8]);
+                functionTB.Value = int.Parse(lines[9], invariant);
+                function2Combo.SelectedIndex = int.Parse(lines[10], invariant);
+                aditive2.Value = Decimal.Parse(lines[11], invariant);
+                multiplicative2.Value = Decimal.Parse(lines[12], invariant);
+            }
+            catch (Exception ex) when (ex is IndexOutOfRangeException || ex is FormatException
+                || ex is OverflowException || ex is ArgumentOutOfRangeException)
+            {
+                MessageBox.Show("This is not a MoireMaker params file!",
+                    "Error during loading!", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        private void exportBitmapToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (saveFileDialog2.ShowDialog() == DialogResult.OK)
+                exportBitmap(saveFileDialog2.FileName);
+        }
+
+        /// <summary>
+        /// Saves the full-size render, whatever the panel shows.
+        /// </summary>
+        private unsafe void exportBitmap(string fileName)
+        {
+            using (Bitmap bitmap = IplToBitmap(mainImage))
+            {
+                bitmap.Save(fileName, System.Drawing.Imaging.ImageFormat.Bmp);
+            }
         }
 
         private unsafe void windowCloseClick(object sender, FormClosingEventArgs e)
@@ -789,6 +929,11 @@ namespace MoireMaker
                 releaseIpl(firstpImage);
                 releaseIpl(secondpImage);
             }
+        }
+
+        private unsafe void releaseIpl(_IplImage* ipl)
+        {
+            Module1.cvReleaseImage(&ipl);
         }
 
         private void onResize(object sender, EventArgs e)
@@ -892,11 +1037,11 @@ namespace MoireMaker
                     setActualPixel(color, c);
                     if (multi == false)
                     {
-                        Module1.cvSet2D(pic, j, i, (*actualPixel));
+                        Module1.cvSet2D(pic, i, j, (*actualPixel));
                     }
                     else
                     {
-                        Module1.cvSet2D(first, j, i, (*actualPixel));
+                        Module1.cvSet2D(first, i, j, (*actualPixel));
                         switch (c4)
                         {
                             case 0:
@@ -923,7 +1068,7 @@ namespace MoireMaker
                         color = (int)(Decimal.ToDouble(mult2C) * color) & 0xFF;
                         setActualPixel(color, c);
 
-                        Module1.cvSet2D(second, j, i, (*actualPixel));
+                        Module1.cvSet2D(second, i, j, (*actualPixel));
                   }
 
                     j++;
@@ -982,6 +1127,43 @@ namespace MoireMaker
         private double x4y4(double x, double y)
         {
             return (x * x * x * x + y * y * y * y);
+        }
+
+        /// <summary>
+        /// Colour stops of the ten colormaps in colorPaleteCombo's order, as red, green, blue
+        /// triples spread evenly over 0..255.
+        /// </summary>
+        private static readonly int[][] colorMaps = {
+            new int[] { 0, 0, 0, 0, 0, 128, 0, 96, 255, 200, 230, 255 },
+            new int[] { 40, 20, 0, 160, 100, 0, 255, 200, 40, 255, 250, 200 },
+            new int[] { 0, 20, 0, 0, 120, 30, 80, 220, 60, 220, 255, 200 },
+            new int[] { 20, 40, 80, 90, 170, 220, 190, 240, 255, 255, 255, 255 },
+            new int[] { 30, 20, 10, 150, 110, 60, 220, 190, 140, 60, 90, 180 },
+            new int[] { 60, 40, 20, 180, 140, 80, 240, 220, 170, 120, 70, 30 },
+            new int[] { 70, 45, 20, 210, 170, 110, 70, 45, 20, 210, 170, 110, 250, 235, 200 },
+            new int[] { 0, 0, 80, 200, 0, 120, 255, 200, 0, 0, 180, 80, 255, 255, 255 },
+            new int[] { 0, 0, 0, 90, 30, 30, 200, 80, 60, 255, 255, 255 },
+            new int[] { 60, 0, 20, 200, 50, 100, 255, 150, 190, 255, 230, 240 }};
+
+        /// <summary>
+        /// Writes the colour of color (0..255) in the given colormap into actualPixel, in OpenCV's
+        /// blue, green, red order, with 255 in the fourth channel.
+        /// </summary>
+        private unsafe void setActualPixel(int color, int colorMap)
+        {
+            int[] stops = colorMaps[colorMap];
+            int segments = stops.Length / 3 - 1;
+            double position = color * segments / 255.0;
+            int stop = Math.Min((int)position, segments - 1);
+            double fraction = position - stop;
+
+            for (int channel = 0; channel < 3; channel++)
+            {
+                int from = stops[stop * 3 + channel];
+                int to = stops[stop * 3 + 3 + channel];
+                actualPixel->val[2 - channel] = Math.Round(from + (to - from) * fraction);
+            }
+            actualPixel->val[3] = 255;
         }
 
         private void xMinTB_ValueChanged(object sender, EventArgs e)
