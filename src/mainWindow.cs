@@ -1084,7 +1084,8 @@ namespace MoireMaker
                 // integer division. Row 240 of 480 reports 50 and the last row reports 99. The bar
                 // is reset to 0 after the loop.
                 Invoke(setProgressDelegate, percent / pic->height);
-                displayPanel.Invalidate();
+                // Mono's Invalidate is not safe off the UI thread, so it runs there too.
+                Invoke(new MethodInvoker(displayPanel.Invalidate));
 
                 // Row 0 samples yMin and the step is applied after each row, so the last row stays
                 // one step short of yMax.
