@@ -789,13 +789,13 @@ namespace MoireMaker
             else
                 ibitmap1 = IplToBitmap(mainImage);
 
-            // The zoom box is editable, so its text must hold a number followed by " %". Otherwise
-            // IndexOf returns -1 and Substring throws. "250 %" on a 640-pixel image draws it 1600
-            // pixels wide.
+            // The zoom box is editable, so its text is a number with or without " %"; text that is
+            // no number draws at 100 %. "250 %" on a 640-pixel image draws it 1600 pixels wide.
             int index = zoomTB.Text.IndexOf(" %");
             
             double zoom;
-            zoom = double.Parse(zoomTB.Text.Substring(0, index));
+            if (!double.TryParse(index < 0 ? zoomTB.Text : zoomTB.Text.Substring(0, index), out zoom))
+                zoom = 100;
 
             // AutoScrollPosition is negative when scrolled, which shifts the image left and up.
             e.Graphics.DrawImage(ibitmap1, displayPanel.AutoScrollPosition.X,
@@ -806,6 +806,7 @@ namespace MoireMaker
 
             // Makes the scroll range match the zoomed size.
             displayPanel.AutoScrollMinSize = size;
+            ibitmap1.Dispose();
         }
 
         private unsafe Bitmap IplToBitmap(_IplImage* ipl)

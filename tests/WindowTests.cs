@@ -37,6 +37,10 @@ namespace MoireMaker.Tests
                 Driver.Get<ComboBox>(window, "zoomTB").SelectedItem = "50 %";
                 panel.Refresh();
                 Assert.Equal(new Size(320, 240), panel.AutoScrollMinSize);
+
+                Driver.Get<ComboBox>(window, "zoomTB").Text = "150";
+                panel.Refresh();
+                Assert.Equal(new Size(960, 720), panel.AutoScrollMinSize);
             }
         }
 
