@@ -120,12 +120,12 @@ namespace MoireMaker
         {
             InitializeComponent();
 
-            mainImage = Module1.cvCreateImage(new CvSize(640, 480), 8, 4);
-            firstImage = Module1.cvCreateImage(new CvSize(640, 480), 8, 4);
-            secondImage = Module1.cvCreateImage(new CvSize(640, 480), 8, 4);
-            previewImage = Module1.cvCreateImage(new CvSize(160, 120), 8, 4);
-            firstpImage = Module1.cvCreateImage(new CvSize(160, 120), 8, 4);
-            secondpImage = Module1.cvCreateImage(new CvSize(160, 120), 8, 4);
+            mainImage = OpenCV.cvCreateImage(new CvSize(640, 480), 8, 4);
+            firstImage = OpenCV.cvCreateImage(new CvSize(640, 480), 8, 4);
+            secondImage = OpenCV.cvCreateImage(new CvSize(640, 480), 8, 4);
+            previewImage = OpenCV.cvCreateImage(new CvSize(160, 120), 8, 4);
+            firstpImage = OpenCV.cvCreateImage(new CvSize(160, 120), 8, 4);
+            secondpImage = OpenCV.cvCreateImage(new CvSize(160, 120), 8, 4);
 
             // The fourth channel is 255 too, since the 32-bit Bitmap over the image data is blended
             // with it under Mono.
@@ -133,12 +133,12 @@ namespace MoireMaker
             actualPixel = (CvScalar*)System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(CvScalar));
             for (int channel = 0; channel < 4; channel++)
                 whitePixel->val[channel] = 255;
-            Module1.cvSet(mainImage, *whitePixel, null);
-            Module1.cvSet(firstImage, *whitePixel, null);
-            Module1.cvSet(secondImage, *whitePixel, null);
-            Module1.cvSet(previewImage, *whitePixel, null);
-            Module1.cvSet(firstpImage, *whitePixel, null);
-            Module1.cvSet(secondpImage, *whitePixel, null);
+            OpenCV.cvSet(mainImage, *whitePixel, null);
+            OpenCV.cvSet(firstImage, *whitePixel, null);
+            OpenCV.cvSet(secondImage, *whitePixel, null);
+            OpenCV.cvSet(previewImage, *whitePixel, null);
+            OpenCV.cvSet(firstpImage, *whitePixel, null);
+            OpenCV.cvSet(secondpImage, *whitePixel, null);
 
             setProgressDelegate = new SetProgress(setProgress);
             function1Delegate = new Function1(getFunction1);
@@ -934,7 +934,7 @@ namespace MoireMaker
 
         private unsafe void releaseIpl(_IplImage* ipl)
         {
-            Module1.cvReleaseImage(&ipl);
+            OpenCV.cvReleaseImage(&ipl);
         }
 
         private void onResize(object sender, EventArgs e)
@@ -982,7 +982,7 @@ namespace MoireMaker
             {
                 // The preview starts as a resized copy of mainImage, so rows not yet computed show
                 // the full image.
-                Module1.cvResize(mainImage, previewImage, 1);
+                OpenCV.cvResize(mainImage, previewImage, 1);
                 pic = previewImage;
                 first = firstpImage;
                 second = secondpImage;
@@ -1038,11 +1038,11 @@ namespace MoireMaker
                     setActualPixel(color, c);
                     if (multi == false)
                     {
-                        Module1.cvSet2D(pic, i, j, (*actualPixel));
+                        OpenCV.cvSet2D(pic, i, j, (*actualPixel));
                     }
                     else
                     {
-                        Module1.cvSet2D(first, i, j, (*actualPixel));
+                        OpenCV.cvSet2D(first, i, j, (*actualPixel));
                         switch (c4)
                         {
                             case 0:
@@ -1069,7 +1069,7 @@ namespace MoireMaker
                         color = (int)(Decimal.ToDouble(mult2C) * color) & 0xFF;
                         setActualPixel(color, c);
 
-                        Module1.cvSet2D(second, i, j, (*actualPixel));
+                        OpenCV.cvSet2D(second, i, j, (*actualPixel));
                   }
 
                     j++;
@@ -1079,7 +1079,7 @@ namespace MoireMaker
                 // progress. The weights are 1 - mixc and mixc; a slider value of 25 gives 0.75 of
                 // first and 0.25 of second.
                 if(multi == true)
-                    Module1.cvAddWeighted(first, 1.0 - mixc, second, mixc, 0.0, pic);
+                    OpenCV.cvAddWeighted(first, 1.0 - mixc, second, mixc, 0.0, pic);
 
                 // percent grows by 100 per finished row, so this reports i * 100 / height with
                 // integer division. Row 240 of 480 reports 50 and the last row reports 99. The bar

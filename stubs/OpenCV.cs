@@ -1,4 +1,4 @@
-// Stand-in for the OpenCV C API wrapper that mainWindow.cs uses (Module1, _IplImage, CvScalar,
+// Stand-in for the OpenCV C API wrapper that mainWindow.cs uses (OpenCV, _IplImage, CvScalar,
 // CvSize): a small P/Invoke layer onto Debian's OpenCV 4.6 (libopencv_core.so.406 and
 // libopencv_imgproc.so.406), with OpenCV's own C function names and argument orders.
 using System.Runtime.InteropServices;
@@ -53,7 +53,7 @@ public struct CvSize
     }
 }
 
-public static unsafe class Module1
+public static unsafe class OpenCV
 {
     private const string core = "libopencv_core.so.406";
     private const string imgproc = "libopencv_imgproc.so.406";
