@@ -49,7 +49,7 @@ namespace MoireMaker
         private NumericUpDown aditiveCoef;
         private NumericUpDown aditive2;
         private NumericUpDown multiplicative2;
-        private Button renberBTN;
+        private Button renderBTN;
         private ComboBox functionCombo;
         private CheckBox functionCB;
         private ComboBox colorPaleteCombo;
@@ -184,7 +184,7 @@ namespace MoireMaker
             this.xMaxTB = new NumericUpDown();
             this.yMinTB = new NumericUpDown();
             this.yMaxTB = new NumericUpDown();
-            this.renberBTN = new Button();
+            this.renderBTN = new Button();
             this.colorPaleteCombo = new ComboBox();
             this.functionCombo = new ComboBox();
             this.function2Combo = new ComboBox();
@@ -410,15 +410,15 @@ namespace MoireMaker
             0});
             this.yMaxTB.ValueChanged += new System.EventHandler(this.yMaxTB_ValueChanged);
             // 
-            // renberBTN
+            // renderBTN
             // 
-            this.renberBTN.Location = new System.Drawing.Point(218, 531);
-            this.renberBTN.Name = "renberBTN";
-            this.renberBTN.Size = new System.Drawing.Size(60, 23);
-            this.renberBTN.TabIndex = 16;
-            this.renberBTN.Text = "Render";
-            this.renberBTN.UseVisualStyleBackColor = true;
-            this.renberBTN.Click += new System.EventHandler(this.renberBTN_Click);
+            this.renderBTN.Location = new System.Drawing.Point(218, 531);
+            this.renderBTN.Name = "renderBTN";
+            this.renderBTN.Size = new System.Drawing.Size(60, 23);
+            this.renderBTN.TabIndex = 16;
+            this.renderBTN.Text = "Render";
+            this.renderBTN.UseVisualStyleBackColor = true;
+            this.renderBTN.Click += new System.EventHandler(this.renderBTN_Click);
             // 
             // colorPaleteCombo
             // 
@@ -735,7 +735,7 @@ namespace MoireMaker
             this.Controls.Add(this.yMaxTB);
             this.Controls.Add(this.progressBar);
             this.Controls.Add(this.zoomTB);
-            this.Controls.Add(this.renberBTN);
+            this.Controls.Add(this.renderBTN);
             this.Controls.Add(this.label10);
             this.Controls.Add(this.multiplicative2);
             this.Controls.Add(this.functionTB);
@@ -913,7 +913,7 @@ namespace MoireMaker
             
             // A disabled Render button means a render thread is still writing into the images, so
             // closing is refused.
-            if (!renberBTN.Enabled)
+            if (!renderBTN.Enabled)
             {
                 e.Cancel = true;
                 MessageBox.Show("You must stop rendering for exit!",
@@ -949,7 +949,7 @@ namespace MoireMaker
             // positions set in InitializeComponent.
             previewBtn.SetBounds(152, 
                 Size.Height - 69, 60, 23);
-            renberBTN.SetBounds(218, Size.Height - 69, 60, 23);
+            renderBTN.SetBounds(218, Size.Height - 69, 60, 23);
             stopBtn.SetBounds(284, Size.Height - 69, 60, 23);
             progressBar.SetBounds(350, Size.Height - 69, Size.Width - 370, 23);
             
@@ -1188,13 +1188,13 @@ namespace MoireMaker
             yMax = Decimal.ToDouble(yMaxTB.Value);
         }
 
-        private void renberBTN_Click(object sender, EventArgs e)
+        private void renderBTN_Click(object sender, EventArgs e)
         {
             // previewMode is set before the thread starts because the worker reads it. Both start
             // buttons are disabled so a second render cannot be started from them.
             this.previewMode = false;
             this.renderRunning = true;
-            this.renberBTN.Enabled = false;
+            this.renderBTN.Enabled = false;
             this.previewBtn.Enabled = false;
             this.stopBtn.Enabled = true;
 
@@ -1206,7 +1206,7 @@ namespace MoireMaker
         {
             this.previewMode = true;
             this.renderRunning = true;
-            this.renberBTN.Enabled = false;
+            this.renderBTN.Enabled = false;
             this.previewBtn.Enabled = false;
             this.stopBtn.Enabled = true;
 
@@ -1272,7 +1272,7 @@ namespace MoireMaker
         /// </summary>
         private void enableRenderButton()
         {
-            renberBTN.Enabled = true;
+            renderBTN.Enabled = true;
             previewBtn.Enabled = true;
             stopBtn.Enabled = false;
         }

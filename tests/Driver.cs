@@ -71,7 +71,7 @@ namespace MoireMaker.Tests
 
         public static void WaitForRender(mainWindow window)
         {
-            Button render = Get<Button>(window, "renberBTN");
+            Button render = Get<Button>(window, "renderBTN");
             DateTime deadline = DateTime.Now.AddSeconds(30);
             while (!render.Enabled)
             {

@@ -74,7 +74,7 @@ namespace MoireMaker.Tests
             {
                 Driver.Get<ComboBox>(window, "colorPaleteCombo").SelectedIndex = 9;
                 Driver.Run(window, "previewBtn");
-                Driver.Run(window, "renberBTN");
+                Driver.Run(window, "renderBTN");
                 Driver.Call(window, "exportBitmap", path);
 
                 using (Bitmap bitmap = new Bitmap(path))

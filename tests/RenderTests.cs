@@ -35,7 +35,7 @@ namespace MoireMaker.Tests
                 for (int function = 0; function < 6; function++)
                 {
                     Driver.Get<ComboBox>(window, "functionCombo").SelectedIndex = function;
-                    Driver.Run(window, "renberBTN");
+                    Driver.Run(window, "renderBTN");
                     AssertPattern(window, "mainImage", function, "aditiveCoef", "multiplicativeCoef");
                 }
                 Assert.True(Driver.Get<Button>(window, "previewBtn").Enabled);
@@ -53,7 +53,7 @@ namespace MoireMaker.Tests
                 for (int map = 0; map < 10; map++)
                 {
                     Driver.Get<ComboBox>(window, "colorPaleteCombo").SelectedIndex = map;
-                    Driver.Run(window, "renberBTN");
+                    Driver.Run(window, "renderBTN");
                     AssertPattern(window, "mainImage", 0, "aditiveCoef", "multiplicativeCoef");
                     foreach (int[] sample in Driver.Samples)
                     {
@@ -82,7 +82,7 @@ namespace MoireMaker.Tests
                 panel.Refresh();
                 Assert.Equal(new Size(160, 120), panel.AutoScrollMinSize);
 
-                Driver.Run(window, "renberBTN");
+                Driver.Run(window, "renderBTN");
                 panel.Refresh();
                 Assert.Equal(new Size(640, 480), panel.AutoScrollMinSize);
             }
@@ -99,7 +99,7 @@ namespace MoireMaker.Tests
                 Driver.Set(window, "aditive2", 3);
                 Driver.Set(window, "multiplicative2", 2);
                 Driver.Get<TrackBar>(window, "functionTB").Value = 25;
-                Driver.Run(window, "renberBTN");
+                Driver.Run(window, "renderBTN");
 
                 AssertPattern(window, "firstImage", 0, "aditiveCoef", "multiplicativeCoef");
                 AssertPattern(window, "secondImage", 1, "aditive2", "multiplicative2");
@@ -119,7 +119,7 @@ namespace MoireMaker.Tests
         {
             using (mainWindow window = Driver.Open())
             {
-                Driver.Get<Button>(window, "renberBTN").PerformClick();
+                Driver.Get<Button>(window, "renderBTN").PerformClick();
                 Driver.Get<Button>(window, "stopBtn").PerformClick();
                 Driver.WaitForRender(window);
 
@@ -128,7 +128,7 @@ namespace MoireMaker.Tests
                 Assert.False(Driver.Get<Button>(window, "stopBtn").Enabled);
                 Assert.Equal(0, Driver.Get<ProgressBar>(window, "progressBar").Value);
 
-                Driver.Run(window, "renberBTN");
+                Driver.Run(window, "renderBTN");
                 AssertPattern(window, "mainImage", 0, "aditiveCoef", "multiplicativeCoef");
             }
         }

@@ -54,7 +54,7 @@ namespace MoireMaker.Tests
                 DrawPanel panel = Driver.Get<DrawPanel>(window, "displayPanel");
                 Assert.Equal(1000 - panel.Left - 20, panel.Width);
                 Assert.Equal(750 - panel.Top - 76, panel.Height);
-                Assert.Equal(750 - 69, Driver.Get<Button>(window, "renberBTN").Top);
+                Assert.Equal(750 - 69, Driver.Get<Button>(window, "renderBTN").Top);
                 Assert.Equal(1000 - 370, Driver.Get<ProgressBar>(window, "progressBar").Width);
             }
         }
@@ -63,7 +63,7 @@ namespace MoireMaker.Tests
         public void ExitIsRefusedWhileRenderingAndEndsTheWindowAfter()
         {
             mainWindow window = Driver.Open();
-            Driver.Get<Button>(window, "renberBTN").PerformClick();
+            Driver.Get<Button>(window, "renderBTN").PerformClick();
             Assert.Equal("Error during exit!", Driver.AnswerDialog(window.Close));
             Assert.False(window.IsDisposed);
 
