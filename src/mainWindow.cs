@@ -783,11 +783,11 @@ namespace MoireMaker
 
         private unsafe void onPaintPanel(object sender, PaintEventArgs e)
         {
-            Bitmap ibitmap1;
+            Bitmap bitmap;
             if (previewMode)
-                ibitmap1 = IplToBitmap(previewImage);
+                bitmap = IplToBitmap(previewImage);
             else
-                ibitmap1 = IplToBitmap(mainImage);
+                bitmap = IplToBitmap(mainImage);
 
             // The zoom box is editable, so its text is a number with or without " %"; text that is
             // no number draws at 100 %. "250 %" on a 640-pixel image draws it 1600 pixels wide.
@@ -798,15 +798,13 @@ namespace MoireMaker
                 zoom = 100;
 
             // AutoScrollPosition is negative when scrolled, which shifts the image left and up.
-            e.Graphics.DrawImage(ibitmap1, displayPanel.AutoScrollPosition.X,
-                displayPanel.AutoScrollPosition.Y, (int)(ibitmap1.Width * zoom / 100),
-                (int)(ibitmap1.Height * zoom / 100));
-
-            Size size = new Size((int)(ibitmap1.Size.Width * zoom / 100), (int)(ibitmap1.Size.Height * zoom / 100));
+            e.Graphics.DrawImage(bitmap, displayPanel.AutoScrollPosition.X,
+                displayPanel.AutoScrollPosition.Y, (int)(bitmap.Width * zoom / 100),
+                (int)(bitmap.Height * zoom / 100));
 
             // Makes the scroll range match the zoomed size.
-            displayPanel.AutoScrollMinSize = size;
-            ibitmap1.Dispose();
+            displayPanel.AutoScrollMinSize = new Size((int)(bitmap.Width * zoom / 100), (int)(bitmap.Height * zoom / 100));
+            bitmap.Dispose();
         }
 
         private unsafe Bitmap IplToBitmap(_IplImage* ipl)
@@ -814,10 +812,8 @@ namespace MoireMaker
             // The Bitmap uses imageData without copying, so it is only valid while the IplImage is
             // alive. The 32-bit format with widthStep as the stride matches four 8-bit channels
             // per pixel; the fourth is kept at 255, since libgdiplus blends with it.
-            IntPtr p = (System.IntPtr)ipl->imageData;
-
-            return new Bitmap((int)ipl->width, (int)ipl->height, (int)ipl->widthStep,
-                System.Drawing.Imaging.PixelFormat.Format32bppRgb, p);
+            return new Bitmap(ipl->width, ipl->height, ipl->widthStep,
+                System.Drawing.Imaging.PixelFormat.Format32bppRgb, (IntPtr)ipl->imageData);
         }
 
         private void exitMBtn_Click(object sender, EventArgs e)
