@@ -955,9 +955,9 @@ namespace MoireMaker
         {
             // This runs on the render thread, so every control value is read once through Invoke
             // on the UI thread and held for the whole pass.
-            int c2 = (int)Invoke(function1Delegate);
-            int c4 = (int)Invoke(function2Delegate);
-            int c = (int)Invoke(getColorMapDelegate);
+            int function1 = (int)Invoke(function1Delegate);
+            int function2 = (int)Invoke(function2Delegate);
+            int colorMap = (int)Invoke(getColorMapDelegate);
             Decimal aditive1C = (Decimal)Invoke(getAditive1Delegate);
             Decimal aditive2C = (Decimal)Invoke(getAditive2Delegate);
             Decimal mult1C = (Decimal)Invoke(getMultiplicative1Delegate);
@@ -1004,7 +1004,7 @@ namespace MoireMaker
                     // Case numbers follow the item order of functionCombo. With nothing selected
                     // (index -1) no case matches, so color keeps the previous pixel's value, which
                     // is 0 for the first pixel.
-                    switch (c2)
+                    switch (function1)
                     {
                         case 0:
                             color = (int)circle(re, ia);
@@ -1031,7 +1031,7 @@ namespace MoireMaker
                     // included. A value of 300.7 with additive 10 and factor 1 gives 310, which is
                     // stored as 54; -5 becomes 251.
                     color = (int)(Decimal.ToDouble(mult1C) * color) & 0xFF;
-                    setActualPixel(color, c);
+                    setActualPixel(color, colorMap);
                     if (multi == false)
                     {
                         OpenCV.cvSet2D(pic, i, j, (*actualPixel));
@@ -1039,7 +1039,7 @@ namespace MoireMaker
                     else
                     {
                         OpenCV.cvSet2D(first, i, j, (*actualPixel));
-                        switch (c4)
+                        switch (function2)
                         {
                             case 0:
                                 color = (int)circle(re, ia);
@@ -1063,7 +1063,7 @@ namespace MoireMaker
 
                         color = (int)(Decimal.ToDouble(aditive2C) + color);
                         color = (int)(Decimal.ToDouble(mult2C) * color) & 0xFF;
-                        setActualPixel(color, c);
+                        setActualPixel(color, colorMap);
 
                         OpenCV.cvSet2D(second, i, j, (*actualPixel));
                   }
