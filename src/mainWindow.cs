@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Threading;
 using System.ComponentModel;
 using System.Windows.Forms;
-using System.Runtime.CompilerServices;
 
 
 namespace MoireMaker
